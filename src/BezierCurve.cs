@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class BezierCurve : MonoBehaviour {
+	public Vector3[] points;
+
+	public Vector3 GetPoint (float t) {
+		// Points are local and there must be at least four.
+		return transform.TransformPoint(Bezier.GetPoint(points[0], points[1], points[2], points[3], t ));
+	}
+
+	public Vector3 GetVelocity (float t) {
+		// Subtracting the position turns the transformed point into a direction that includes
+		// scale and rotation.
+		return transform.TransformPoint(Bezier.GetFirstDerivative(points[0],points[1],points[2],points[3],t))-transform.position;
+	}
+
+	public Vector3 GetDirection (float t) {
+		return GetVelocity(t).normalized;
+	}
+
+	/// <summary>
+	/// Default is a straight line along x, from 1 to 4.
+	/// </summary>
+	public void Reset () {
+		points = new Vector3[] {
+			new Vector3(1f,0f,0f),
+            new Vector3(2f,0f,0f),
+            new Vector3(3f,0f,0f),
+            new Vector3(4f,0f,0f)
+		};
+	}
+}

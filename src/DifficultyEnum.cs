@@ -1,0 +1,8 @@
+/// <summary>
+/// Members take implicit values from 0 in order; inserting one shifts the rest.
+/// </summary>
+public enum DifficultyEnum {
+	EASY,
+	MEDIUM,
+	HARD
+}

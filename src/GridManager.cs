@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour yet.
+/// </summary>
+public class GridManager : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+
+}
