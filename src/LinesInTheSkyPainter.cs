@@ -71,6 +71,44 @@ public partial class LinesInTheSkyPainter : MonoBehaviour
         MechanicsScript.Inst.GameState0.AdHocLockFinished(LockedState);
         yield break;
     }
+    /// <summary>
+    /// Draws, for every existing and living unit, a line from its position to its head. The slots
+    /// are written without looking at them: DestroyAllMovementLines has already emptied them.
+    /// </summary>
+    public void DrawAllMovementLines()
+    {
+        for (int i = 0; i < MechanicsScript.Inst.Participants0.Players.Count; i++)
+        {
+            for (int j = 0; j < MechanicsScript.Inst.Participants0.Players[i].Units.Length; j++)
+            {
+                Unit unit = MechanicsScript.Inst.Participants0.Players[i].Units[j];
+                if (!unit.Exists || !unit.IsAlive)
+                    continue;
+                GameObject line = new GameObject("MovementLine" + i + j);
+                line.transform.parent = transform;
+                LineRenderer lineRenderer = line.AddComponent<LineRenderer>();
+                lineRenderer.SetPosition(0, new Vector3(unit.PosVect.x, unit.PosVect.y, 0f));
+                lineRenderer.SetPosition(1, unit.HeadV3);
+                UnitMovementLines[i, j] = line;
+            }
+        }
+    }
+    /// <summary>
+    /// Moves the unit's current line into its next free old slot, so DestroyAllMovementLines
+    /// leaves it standing.
+    /// </summary>
+    public void SaveOldMovementLine(int player, int unit)
+    {
+        for (int k = 0; k < OldUnitMovementLines.GetLength(2); k++)
+        {
+            if (OldUnitMovementLines[player, unit, k] == null)
+            {
+                OldUnitMovementLines[player, unit, k] = UnitMovementLines[player, unit];
+                UnitMovementLines[player, unit] = null;
+                return;
+            }
+        }
+    }
     public void LITSPInitializeMe()
     {
         DrawAllMovementLines();

@@ -1296,9 +1296,9 @@ public class MechanicsScript : MonoBehaviour {
             for (int u = 0; u < numberOfUnitsInTeams[p]; u++)
             {
                 // Each unit's class is drawn at random from possibleUnitClasses, which must not be
-                // empty. Classes other than RANGER and HEAVY get no weapons.
+                // empty. Classes other than LIGHT and HEAVY get no weapons.
                 UnitClassEnum randomUnitClass = possibleUnitClasses[Random.Range(0, possibleUnitClasses.Count)];
-                if (randomUnitClass == UnitClassEnum.RANGER)
+                if (randomUnitClass == UnitClassEnum.LIGHT)
                 {
                     Participants0.Players[p].Units[u] = new Unit(true, "Type1", new PosVect(0, 0, 1, 0), 2, 3.5f, 1.0f, 90.0f, NewWeaponsPlayer1, randomUnitClass);
                 }

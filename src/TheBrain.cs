@@ -325,7 +325,7 @@ public class TheBrain : MonoBehaviour
             {
                 // Open plain moves where something would kill the unit are closed as certain death
                 // before the nearest-tile search.
-                if (Positions[i].b && Positions[i].reason == TileLockEnum.POSSIBLE)
+                if (Positions[i].b && Positions[i].reason == TileLockEnum.NONE)
                 {
                     PosVect pv = new PosVect(u.HeadInt().x, u.HeadInt().y, Positions[i].x - u.HeadInt().x, Positions[i].y - u.HeadInt().y);
                     if(Targeting.SomethingWillKillMe(u,pv))
@@ -451,7 +451,7 @@ public class TheBrain : MonoBehaviour
 					minIndex = i;
 				}
 			}
-			else if(Positions[i].reason == TileLockEnum.POSSIBLE)
+			else if(Positions[i].reason == TileLockEnum.NONE)
 			{
 				Positions[i].b = true;
 			}
@@ -575,7 +575,7 @@ public class TheBrain : MonoBehaviour
 
         for (int i = 0; i < Positions.Length; i++)
         {
-            if (Positions[i].b && Positions[i].reason == TileLockEnum.POSSIBLE) //correct bc of removing reserved tiles above
+            if (Positions[i].b && Positions[i].reason == TileLockEnum.NONE) //correct bc of removing reserved tiles above
             {
                 PosVect pv = new PosVect(u.HeadInt().x, u.HeadInt().y, Positions[i].x - u.HeadInt().x, Positions[i].y - u.HeadInt().y);
 
