@@ -33,6 +33,7 @@ public static class Scenes
         });
         Engine.RegisterScene(WorldMapScene, BuildWorldMap);
         for (int i = 0; i < Levels.Length; i++) { int n = i; Engine.RegisterScene(Levels[n], () => BuildLevel(n)); }
+        Specs = DefaultSpecs();
         ResetStatics();
     }
 
@@ -247,29 +248,35 @@ public static class Scenes
     }
 
     // ------------------------------------------------------------------ levels
-    /// <summary>Spawn points per level and difficulty: players' units as (x, y, Vx, Vy).</summary>
-    static readonly int[][][][] Spawns =
+    /// <summary>What a level scene holds; Setup makes them anew, a test may change them before a load.</summary>
+    public class LevelSpec
     {
-        new[] { // Level1: two players
-            new[] { new[] { -8, -2, 2, 0 }, new[] { -8, 2, 2, 0 } },
-            new[] { new[] { 8, 2, -2, 0 }, new[] { 8, -2, -2, 0 } },
-        },
-        new[] { // Level2: three players
-            new[] { new[] { -8, -3, 2, 0 }, new[] { -8, 1, 2, 0 } },
-            new[] { new[] { 8, 3, -2, 0 }, new[] { 8, -1, -2, 0 } },
-            new[] { new[] { 0, -9, 0, 2 } },
-        },
-        new[] { // Level3: four players
-            new[] { new[] { -9, -3, 2, 0 }, new[] { -9, 1, 2, 0 } },
-            new[] { new[] { 9, 3, -2, 0 } },
-            new[] { new[] { 0, -9, 0, 2 } },
-            new[] { new[] { 1, 9, 0, -2 } },
-        },
+        /// <summary>Per player, its units as (x, y, Vx, Vy).</summary>
+        public int[][][] Spawns;
+        /// <summary>Terrain boxes as (x, y, width, height).</summary>
+        public int[][] Terrain;
+        public List<UnitClassEnum> Classes = new List<UnitClassEnum> { UnitClassEnum.LIGHT, UnitClassEnum.HEAVY, UnitClassEnum.BERSERKER };
+        public int MaxTurns, Losses1 = 1, Losses2 = 2;
+    }
+    public static LevelSpec[] Specs;
+
+    static LevelSpec[] DefaultSpecs() => new[]
+    {
+        new LevelSpec { MaxTurns = 8, // two players
+            Spawns = new[] { new[] { new[] { -8, -2, 2, 0 }, new[] { -8, 2, 2, 0 } }, new[] { new[] { 8, 2, -2, 0 }, new[] { 8, -2, -2, 0 } } },
+            Terrain = new[] { new[] { 0, 6, 4, 1 }, new[] { 0, -6, 4, 1 } } },
+        new LevelSpec { MaxTurns = 10, // three players
+            Spawns = new[] { new[] { new[] { -8, -3, 2, 0 }, new[] { -8, 1, 2, 0 } }, new[] { new[] { 8, 3, -2, 0 }, new[] { 8, -1, -2, 0 } }, new[] { new[] { 0, -9, 0, 2 } } },
+            Terrain = new[] { new[] { -2, 5, 3, 2 }, new[] { 3, -5, 2, 2 } } },
+        new LevelSpec { MaxTurns = 12, // four players
+            Spawns = new[] { new[] { new[] { -9, -3, 2, 0 }, new[] { -9, 1, 2, 0 } }, new[] { new[] { 9, 3, -2, 0 } }, new[] { new[] { 0, -9, 0, 2 } }, new[] { new[] { 1, 9, 0, -2 } } },
+            Terrain = new[] { new[] { -4, 4, 2, 2 }, new[] { 4, -4, 2, 2 }, new[] { 0, 0, 1, 1 } } },
     };
 
     static void BuildLevel(int level)
     {
         string name = Levels[level];
+        LevelSpec spec = Specs[level];
 
         var camGo = Obj("CombatCamera", null, new Vector3(0, 0, -15));
         camGo.tag = "MainCamera";
@@ -285,7 +292,7 @@ public static class Scenes
         ms.splineHolder = Obj("SplineHolder", mechGo.transform);
         ms.stuffHolder = Obj("StuffHolder", mechGo.transform);
         ms.mainHolder = Obj("MainHolder", mechGo.transform);
-        ms.possibleUnitClasses = new List<UnitClassEnum> { UnitClassEnum.LIGHT, UnitClassEnum.HEAVY, UnitClassEnum.BERSERKER };
+        ms.possibleUnitClasses = new List<UnitClassEnum>(spec.Classes);
         ms.levelInfos = new List<LevelInfo>();
         ms.targetingCones = new List<TargetingConeScript>();
         for (int i = 0; i < 4; i++) ms.targetingCones.Add(Cone(ms.stuffHolder.transform));
@@ -298,19 +305,19 @@ public static class Scenes
             info.cost = Costs[level];
             info.difficulty = difficulty;
             info.playerIndex = 0;
-            info.maxTurns = 8 + 2 * level;
-            info.losses1 = 1;
-            info.losses2 = 2;
+            info.maxTurns = spec.MaxTurns;
+            info.losses1 = spec.Losses1;
+            info.losses2 = spec.Losses2;
             info.playerColors = new List<PlayerColorEnum> { PlayerColorEnum.BLUE, PlayerColorEnum.RED, PlayerColorEnum.GREEN, PlayerColorEnum.PURPLE };
             var lists = new List<PosVect>[4];
             for (int p = 0; p < 4; p++)
             {
                 lists[p] = new List<PosVect>();
-                if (p < Spawns[level].Length)
-                    foreach (var s in Spawns[level][p]) lists[p].Add(new PosVect(s[0], s[1], s[2], s[3]));
+                if (p < spec.Spawns.Length)
+                    foreach (var s in spec.Spawns[p]) lists[p].Add(new PosVect(s[0], s[1], s[2], s[3]));
             }
             // Hard: one more enemy for the second player.
-            if (difficulty == DifficultyEnum.HARD) lists[1].Add(new PosVect(10, 0, -2, 0));
+            if (difficulty == DifficultyEnum.HARD && spec.Spawns.Length > 1) lists[1].Add(new PosVect(10, 0, -2, 0));
             info.player1SpawnPoints = lists[0]; info.player2SpawnPoints = lists[1];
             info.player3SpawnPoints = lists[2]; info.player4SpawnPoints = lists[3];
         }
@@ -381,12 +388,7 @@ public static class Scenes
         tutorialGo.SetActive(false);
         bs.tutorial = tw;
 
-        int[][] terrain = level switch
-        {
-            0 => new[] { new[] { 0, 6, 4, 1 }, new[] { 0, -6, 4, 1 } },
-            1 => new[] { new[] { -2, 5, 3, 2 }, new[] { 3, -5, 2, 2 } },
-            _ => new[] { new[] { -4, 4, 2, 2 }, new[] { 4, -4, 2, 2 }, new[] { 0, 0, 1, 1 } },
-        };
+        int[][] terrain = spec.Terrain;
         for (int i = 0; i < terrain.Length; i++)
         {
             var t = Obj("T" + (i + 1), null, new Vector3(terrain[i][0], terrain[i][1], 0));
