@@ -97,7 +97,7 @@ public static class Program
         if (cam != null) sb.AppendLine($"camera {cam.transform.position} size {cam.orthographicSize:0.##}");
         foreach (var s in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(s => s.enabled && s.sprite != null && s.color.a > 0.01f))
             sb.AppendLine($"sprite {s.name} at {s.transform.position} {s.sprite.name}");
-        foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text.Length > 0))
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.color.a > 0.01f && t.text.Length > 0))
             sb.AppendLine($"text {t.name}: {t.text.Replace("\n", " | ")}");
         foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.enabled && i.color.a > 0.01f && i.GetComponent<Button>() == null))
             sb.AppendLine($"image {i.name} {i.sprite?.name}");
