@@ -35,12 +35,11 @@ namespace DG.Tweening
             tweens.Add(t);
         }
 
-        /// <summary>(Re)creates "[DOTween]" when it is missing. Alive yet no longer found means the
-        /// engine was reset: the old world's tweens go with it.</summary>
+        /// <summary>(Re)creates "[DOTween]" when it is missing: the old world's tweens go with it.</summary>
         static void EnsureComponent()
         {
-            if (component != null && GameObject.Find("[DOTween]") == component.gameObject) return;
-            if (component != null)
+            if (component != null) return;
+            if (!(component is null))
             {
                 foreach (var t in tweens) t.active = false;
                 tweens.Clear();

@@ -63,6 +63,11 @@ namespace UnityEngine
         /// <summary>Drops every object, prefab, scene, coroutine and input: a fresh engine.</summary>
         public static void Reset()
         {
+            foreach (var g in objects.Concat(prefabs.Values.OfType<GameObject>()))
+            {
+                g.destroyed = true;
+                foreach (var c in g.components) c.destroyed = true;
+            }
             objects.Clear(); colliders2D.Clear(); pendingDestroy.Clear(); coroutines.Clear(); prefabs.Clear();
             scenes.Clear(); pendingLoads.Clear(); keysUp.Clear(); touches.Clear(); Errors.Clear();
             building = false; activeScene = null; frameCount = 0; Time.time = 0; levelLoadTime = 0;
