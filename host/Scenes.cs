@@ -291,6 +291,7 @@ public static class Scenes
         ms.myCamera = cam;
         ms.splineHolder = Obj("SplineHolder", mechGo.transform);
         ms.stuffHolder = Obj("StuffHolder", mechGo.transform);
+        ms.stuffHolder.SetActive(false);
         ms.mainHolder = Obj("MainHolder", mechGo.transform);
         ms.possibleUnitClasses = new List<UnitClassEnum>(spec.Classes);
         ms.levelInfos = new List<LevelInfo>();
@@ -427,6 +428,8 @@ public static class Scenes
         ud.myRigidbody = g.AddComponent<Rigidbody2D>();
         ud.myRigidbody.isKinematic = true;
         ud.ricochetParticles = Obj("Ricochet", g.transform).AddComponent<ParticleSystem>();
+        var ricochet = ud.ricochetParticles.emission;
+        ricochet.rate = 0;
         float[] guns = unitClass == UnitClassEnum.LIGHT ? new[] { 0f } : unitClass == UnitClassEnum.HEAVY ? new[] { 90f, -90f } : new float[0];
         foreach (float angle in guns)
         {

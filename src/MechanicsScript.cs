@@ -92,6 +92,14 @@ public class MechanicsScript : MonoBehaviour {
                         PossiBool[i].b = _Unit.unitClass == UnitClassEnum.BERSERKER;
                         PossiBool[i].CollidedUnitIndexes = FindUnitOnPosition(PossiBool[i]);
                         PossiBool[i].CollisionLocation = new Int2(PossiBool[i].x, PossiBool[i].y);
+                        // The probe may cross an enemy short of the tile: that enemy is the victim.
+                        UnitDisplay crossed = PossiBool[i].CollidedUnitIndexes.x != -1 ? null : ProbeLines.ObjectsInRange(_Unit.HeadInt(), PossiBool[i].IntVer, _Unit)
+                            .OrderBy(h => h.distance).Select(h => h.collider.GetComponent<UnitDisplay>()).FirstOrDefault(d => d != null);
+                        if (crossed != null)
+                        {
+                            PossiBool[i].CollisionLocation = crossed.unitData.HeadInt();
+                            PossiBool[i].CollidedUnitIndexes = FindUnitOnPosition(new PosBool(PossiBool[i].CollisionLocation.x, PossiBool[i].CollisionLocation.y, false));
+                        }
                         break;
                     }
                 case TileLockEnum.FRIENDLY_UNIT:
