@@ -547,8 +547,7 @@ public class MechanicsScript : MonoBehaviour {
         public bool UndoInProgress = false;
 
         /// <summary>
-        /// Starts true, so undo stays unavailable until the post-move shooting phase first clears
-        /// it.
+        /// Starts true, so undo stays unavailable until the first move (state 3) clears it.
         /// </summary>
         public bool DidShootAfterMove = true;
 
@@ -826,10 +825,11 @@ public class MechanicsScript : MonoBehaviour {
         }
 
         // State 3 applies the chosen move. The position is backed up first so undo can restore the
-        // pre-move state.
+        // pre-move state; no shot has followed this move yet.
         if (GameState0.ReadFIGHTSCENESTATE() == 3)
         {
             _BackupFUM.DoThePosVectBackup(Participants0, ActivePlayerNumber, ActiveUnitNumber);
+            _BackupFUM.DidShootAfterMove = false;
 
             TerrainCrashPoint = ProbeLines.CheckTerrainCollision(
                 Participants0.Players[ActivePlayerNumber].Units[ActiveUnitNumber].HeadInt(),
@@ -982,9 +982,8 @@ public class MechanicsScript : MonoBehaviour {
         //move shooting!
         if (GameState0.ReadFIGHTSCENESTATE() == 6)
         {
-            // Cleared before the weapon loop and set again only when a shot is fired. The undo
-            // rule reads it to allow undo only after a move with no shot.
-            _BackupFUM.DidShootAfterMove = false;
+            // Set when a shot is fired (cleared in state 3, not here: state 6 runs again after the
+            // shot's lock). The undo rule reads it to allow undo only after a move with no shot.
             Unit shooter0 = Participants0.Players[ActivePlayerNumber].Units[ActiveUnitNumber];
             for (var weaponIndex = 0; weaponIndex < shooter0.Weapons.Length; weaponIndex++)
             {            
