@@ -273,7 +273,7 @@ public static class Scenes
             Terrain = new[] { new[] { -4, 4, 2, 2 }, new[] { 4, -4, 2, 2 }, new[] { 0, 0, 1, 1 } } },
     };
 
-    static void BuildLevel(int level)
+    public static void BuildLevel(int level)
     {
         string name = Levels[level];
         LevelSpec spec = Specs[level];

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -256,10 +255,9 @@ public class FuelAndSummaryTests : MapFuelTest
     {
         if (overrideHard)
         {
-            var build = typeof(Scenes).GetMethod("BuildLevel", BindingFlags.NonPublic | BindingFlags.Static);
             Engine.RegisterScene("Level1", () =>
             {
-                build.Invoke(null, new object[] { 0 });
+                Scenes.BuildLevel(0);
                 var ms = GameObject.Find("MechanicsScript").GetComponent<MechanicsScript>();
                 ms.overrideDifficulty = true; ms.difficultyOverride = DifficultyEnum.HARD;
             });
