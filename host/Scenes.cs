@@ -430,8 +430,9 @@ public static class Scenes
         ud.ricochetParticles = Obj("Ricochet", g.transform).AddComponent<ParticleSystem>();
         var ricochet = ud.ricochetParticles.emission;
         ricochet.rate = 0;
-        float[] guns = unitClass == UnitClassEnum.LIGHT ? new[] { 0f } : unitClass == UnitClassEnum.HEAVY ? new[] { 90f, -90f } : new float[0];
-        foreach (float angle in guns)
+        // LIGHT: one forward gun, HEAVY: the two side guns, BERSERKER: none, as CreateRandomScenario arms them.
+        int guns = unitClass == UnitClassEnum.LIGHT ? 1 : unitClass == UnitClassEnum.HEAVY ? 2 : 0;
+        for (int i = 0; i < guns; i++)
         {
             var gun = Obj("Gun", g.transform).AddComponent<GunParticleOwnerScript>();
             gun.PS = gun.gameObject.AddComponent<ParticleSystem>();
