@@ -90,7 +90,7 @@ namespace UnityEngine
         public static void Quit() => PlayerPrefs.Save();
 
         /// <summary>The object a tap at the point reaches: the nearest enabled collider under it.</summary>
-        public static GameObject HitTest(Vector2 p)
+        static GameObject HitTest(Vector2 p)
         {
             GameObject best = null; float bestZ = float.MaxValue;
             foreach (var c in colliders2D)

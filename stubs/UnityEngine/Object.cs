@@ -29,7 +29,6 @@ namespace UnityEngine
 
         /// <summary>Deferred to the end of the frame.</summary>
         public static void Destroy(Object obj) { if (!Dead(obj)) Engine.pendingDestroy.Add(obj); }
-        public static void DestroyImmediate(Object obj) { if (!Dead(obj)) Engine.DestroyNow(obj); }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
         public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
@@ -88,22 +87,7 @@ namespace UnityEngine
             if (!Engine.building && !asset && activeInHierarchy) Engine.Awaken(c);
             return c;
         }
-        public Component AddComponent(Type t)
-        {
-            var c = (Component)Activator.CreateInstance(t);
-            Attach(c);
-            if (!Engine.building && !asset && activeInHierarchy) Engine.Awaken(c);
-            return c;
-        }
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-        public T GetComponentInChildren<T>()
-        {
-            if (!activeInHierarchy) return default;
-            T own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (var ch in transform.children) { T t = ch.gameObject.GetComponentInChildren<T>(); if (t != null) return t; }
-            return default;
-        }
 
         public void SetActive(bool value)
         {
@@ -128,7 +112,6 @@ namespace UnityEngine
         internal override bool IsDestroyed => destroyed || gameObject is null || gameObject.destroyed;
         internal Component ShallowCopy() { var c = (Component)MemberwiseClone(); c.destroyed = false; return c; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component
@@ -164,10 +147,6 @@ namespace UnityEngine
         {
             foreach (var c in Engine.coroutines.Where(c => c.owner == (object)this && c.methodName == methodName)) c.done = true;
         }
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Engine.coroutines.Where(c => c.owner == (object)this)) c.done = true;
-        }
     }
 
     public enum Space { World, Self }
@@ -202,7 +181,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
-        public Transform root => parent is null ? this : parent.root;
 
         public Vector3 lossyScale => parent is null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
         public Quaternion rotation
@@ -216,7 +194,6 @@ namespace UnityEngine
             set => localPosition = parent is null ? value : parent.InverseTransformPoint(value);
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)

@@ -34,22 +34,15 @@ namespace UnityEngine
         public Vector2 mainTextureScale = new Vector2(1, 1);
         readonly Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
         public Material() { name = "Material"; }
-        public Material(Material source) { name = source.name; color = source.color; mainTextureScale = source.mainTextureScale; foreach (var kv in source.textures) textures[kv.Key] = kv.Value; }
         public void SetTexture(string property, Texture2D texture) => textures[property] = texture;
-        public Texture2D GetTexture(string property) => textures.TryGetValue(property, out var t) ? t : null;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        Material own, shared;
-        public Material sharedMaterial { get => shared; set { shared = value; own = null; } }
-        /// <summary>Each renderer gets its own copy on first use, as in Unity.</summary>
-        public Material material
-        {
-            get => own ??= shared != null ? new Material(shared) : new Material();
-            set { own = value; }
-        }
+        Material own;
+        /// <summary>Each renderer has its own material, made on first use.</summary>
+        public Material material => own ??= new Material();
     }
 
     public class SpriteRenderer : Renderer
@@ -61,7 +54,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[2];
-        public int positionCount { get => positions.Length; set => Array.Resize(ref positions, value); }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
         public Vector3 GetPosition(int index) => positions[index];
     }
@@ -105,7 +97,6 @@ namespace UnityEngine
             for (int j = 0; j < blockHeight; j++)
                 for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = Store(colors[j * blockWidth + i]);
         }
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         public void Apply() { }
         void Check(int x, int y, int w, int h)
         {
@@ -123,7 +114,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         internal float emissionRate = 10;
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
         /// <summary>A view onto the system: writing through a copy changes the system.</summary>
         public EmissionModule emission => new EmissionModule(this);
 

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float deltaTime => 1f / 30f;
         public static float time { get; internal set; }
         public static float timeSinceLevelLoad => time - Engine.levelLoadTime;
-        public static int frameCount => Engine.frameCount;
     }
 
     public enum KeyCode { None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
