@@ -111,6 +111,12 @@ public static class Scenes
         a.step = 8;
         return a;
     }
+    /// <summary>The seven marker sprites of PositionMarker and SimplePositionMarker, named after their fields.</summary>
+    static void MarkerSprites(MonoBehaviour markers)
+    {
+        foreach (var f in new[] { "normal", "harmsWay", "opportunity", "angle", "speed", "collision", "conditionalColision" })
+            markers.GetType().GetField(f + "Sprite").SetValue(markers, new Sprite(f));
+    }
     static InputButton MarkerTemplate(Transform parent)
     {
         var g = Obj("Marker", parent);
@@ -325,8 +331,7 @@ public static class Scenes
 
         var posGo = Obj("PosMarker");
         var pm = posGo.AddComponent<PositionMarker>();
-        foreach (var f in new[] { "normal", "harmsWay", "opportunity", "angle", "speed", "collision", "conditionalColision" })
-            typeof(PositionMarker).GetField(f + "Sprite").SetValue(pm, new Sprite(f));
+        MarkerSprites(pm);
         var mag = Obj("Magnifier", posGo.transform, new Vector3(0, 0, -11));
         mag.AddComponent<SpriteRenderer>().sprite = new Sprite("magnifier");
         Box(mag, 2, 2);
@@ -441,8 +446,7 @@ public static class Scenes
         for (int i = 0; i < 4; i++) ud.cones.Add(Cone(g.transform));
         var smGo = Obj("SimpleMarker", g.transform);
         var sm = smGo.AddComponent<SimplePositionMarker>();
-        foreach (var f in new[] { "normal", "harmsWay", "opportunity", "angle", "speed", "collision", "conditionalColision" })
-            typeof(SimplePositionMarker).GetField(f + "Sprite").SetValue(sm, new Sprite(f));
+        MarkerSprites(sm);
         sm.markerTemplate = MarkerTemplate(smGo.transform);
         sm.lineFromCarToCenter = UberLine("CarToCenter", smGo.transform);
         sm.lineFromOldToCar = UberLine("OldToCar", smGo.transform);

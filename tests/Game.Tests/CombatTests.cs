@@ -5,17 +5,6 @@ using Xunit;
 
 public class CombatTests : GameTest
 {
-    static int[][] P(string s) => s.Split(';').Select(u => u.Trim().Split(' ').Select(int.Parse).ToArray()).ToArray();
-
-    /// <summary>Level1 with these spawns (x y Vx Vy; ...), terrain boxes (x y w h; ...) and one unit class.</summary>
-    static void Spec(UnitClassEnum c, string mine, string theirs, string terrain = "0 20 1 1")
-    {
-        var s = Scenes.Specs[0];
-        s.Spawns = new[] { P(mine), P(theirs) };
-        s.Terrain = P(terrain);
-        s.Classes = new List<UnitClassEnum> { c };
-    }
-
     /// <summary>Into combat, the map switched off, the human asked for a move.</summary>
     MechanicsScript Fight()
     {

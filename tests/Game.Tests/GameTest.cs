@@ -95,5 +95,20 @@ public abstract class GameTest : IDisposable
             .OrderBy(i => Vector2.Distance(new Vector2(ms.AvailablePosToShow[i].x, ms.AvailablePosToShow[i].y), target)).First();
     }
 
+    static int[][] P(string s) => s.Split(';').Select(u => u.Trim().Split(' ').Select(int.Parse).ToArray()).ToArray();
+
+    /// <summary>Level1 with these spawns (x y Vx Vy; ...), terrain boxes (x y w h; ...) and one unit class.</summary>
+    protected static void Spec(UnitClassEnum c, string mine, string theirs, string terrain = "0 20 1 1")
+    {
+        var s = Scenes.Specs[0];
+        s.Spawns = new[] { P(mine), P(theirs) };
+        s.Terrain = P(terrain);
+        s.Classes = new List<UnitClassEnum> { c };
+    }
+
+    /// <summary>Level1 with these players' spawns, terrain boxes and one unit class.</summary>
+    protected static void Spec(UnitClassEnum c, int[][] terrain, params int[][][] spawns) =>
+        Scenes.Specs[0] = new Scenes.LevelSpec { MaxTurns = 8, Terrain = terrain ?? new int[0][], Spawns = spawns, Classes = new List<UnitClassEnum> { c } };
+
     protected static Unit ActiveUnit => MechanicsScript.Inst.Participants0.Players[MechanicsScript.Inst.ActivePlayerNumber].Units[MechanicsScript.Inst.ActiveUnitNumber];
 }

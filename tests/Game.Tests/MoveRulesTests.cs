@@ -5,15 +5,10 @@ using Xunit;
 
 public class MoveRulesTests : GameTest
 {
-    static int[][] P(string s) => s.Split(';').Select(u => u.Trim().Split(' ').Select(int.Parse).ToArray()).ToArray();
-
-    /// <summary>Level1 with these spawns (x y Vx Vy; ...), terrain boxes (x y w h; ...) and one unit class, up to the human's first move.</summary>
+    /// <summary>Spec's situation, up to the human's first move.</summary>
     MechanicsScript Fight(UnitClassEnum c, string mine, string theirs, string terrain, System.Action<MechanicsScript> afterSetup = null)
     {
-        var s = Scenes.Specs[0];
-        s.Spawns = new[] { P(mine), P(theirs) };
-        s.Terrain = P(terrain);
-        s.Classes = new List<UnitClassEnum> { c };
+        Spec(c, mine, theirs, terrain);
         var ms = EnterCombat();
         afterSetup?.Invoke(ms);
         UntilHumanInput();

@@ -6,8 +6,6 @@ using Xunit;
 
 public class TurnAndAiTests : GameTest
 {
-    internal static void Spec(UnitClassEnum c, int[][] terrain, params int[][][] spawns) =>
-        Scenes.Specs[0] = new Scenes.LevelSpec { MaxTurns = 8, Terrain = terrain ?? new int[0][], Spawns = spawns, Classes = new List<UnitClassEnum> { c } };
     internal static int[][] U(params int[][] units) => units;
     internal static void Key(KeyCode k) { Engine.KeyUp(k); Engine.Frame(); Engine.Frame(); }
     internal static Unit Unit(int p, int u) => MechanicsScript.Inst.Participants0.Players[p].Units[u];
