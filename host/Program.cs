@@ -105,6 +105,21 @@ public static class Program
             sb.AppendLine($"line {l.name} {l.GetPosition(0)} -> {l.GetPosition(1)}");
         foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled))
             sb.AppendLine($"button {b.name}" + (b.interactable ? "" : " (off)"));
+        foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.timesPlayed > 0))
+            sb.AppendLine($"sound {a.name} played {a.timesPlayed} volume {a.volume:0.##}");
+        if (AudioManager.Me != null && AudioManager.Me.mixer.GetFloat("ExploCut", out float cut))
+            sb.AppendLine($"mixer ExploCut {cut:0.##}");
+        // A level's spot in the fog mask, found as RemoveFog finds it: a ray along +z onto the fog quad.
+        if (WorldMap.Me != null)
+            foreach (var level in WorldMap.Me.levelButtons.Where(l => l.gameObject.activeInHierarchy))
+            {
+                var p = level.transform.position;
+                var tex = WorldMap.Me.maskTexture;
+                if (!Physics.Raycast(new Ray(p, new Vector3(0, 0, 1)), out RaycastHit hit, 100)) continue;
+                int x = Mathf.Clamp(Mathf.RoundToInt(hit.textureCoord.x * tex.width), 0, tex.width - 1);
+                int y = Mathf.Clamp(Mathf.RoundToInt(hit.textureCoord.y * tex.height), 0, tex.height - 1);
+                if (tex.GetPixels(x, y, 1, 1)[0].a > 0.5f) sb.AppendLine($"fog clear at ({p.x:0.##}, {p.y:0.##})");
+            }
         return sb.ToString();
     }
 }

@@ -132,11 +132,14 @@ public static class Scenes
     {
         var audio = Obj("AudioManager");
         var am = audio.AddComponent<AudioManager>();
-        AudioSource Src() => audio.AddComponent<AudioSource>();
-        am.shoot = Src(); am.explosion = Src(); am.hit = Src(); am.ricochet = Src(); am.movement = Src(); am.ram = Src();
-        am.uiArrow = Src(); am.uiLevel = Src(); am.uiPlay = Src(); am.uiCancel = Src();
-        am.worldMusic = Src(); am.combatMusic = Src(); am.combatMusic.volume = 0;
-        am.randomSounds = new List<AudioSource> { Src(), Src(), Src() };
+        // Each source on its own child, named after its field with a capital letter.
+        AudioSource Src(string name) => Obj(name, audio.transform).AddComponent<AudioSource>();
+        am.shoot = Src("Shoot"); am.explosion = Src("Explosion"); am.hit = Src("Hit"); am.ricochet = Src("Ricochet");
+        am.movement = Src("Movement"); am.ram = Src("Ram");
+        am.uiArrow = Src("UiArrow"); am.uiLevel = Src("UiLevel"); am.uiPlay = Src("UiPlay"); am.uiCancel = Src("UiCancel");
+        am.worldMusic = Src("WorldMusic"); am.combatMusic = Src("CombatMusic"); am.combatMusic.volume = 0;
+        am.worldMusic.Play(); // the map's music plays on awake
+        am.randomSounds = new List<AudioSource> { Src("Random1"), Src("Random2"), Src("Random3") };
         am.mixer = new AudioMixer();
 
         var eventSystem = Obj("EventSystem");
