@@ -80,7 +80,7 @@ public static class ActivityHelper
         {
             foreach (Unit _Unit in _Player.Units)
             {
-                if (_Unit.IsAlive)
+                if (_Unit.IsAlive && _Unit.Exists)
                     output = output + .5f;
             }
             if (_Player.IsHuman)

@@ -64,8 +64,8 @@ public static class LevelBorders {
     }
 
     /// <summary>
-    /// Shrinks the size so the view fits the map. The height check runs last and overrides the
-    /// width result whenever both trigger, even if the width then overflows.
+    /// Shrinks the size so the view fits the map. When both checks trigger, the smaller size wins,
+    /// so the view fits both ways.
     /// </summary>
     public static float RespectBordersSize(float WannabeSize)
     {
@@ -79,7 +79,7 @@ public static class LevelBorders {
         }
         if (currentTallSize * 2 > TopBorder - BottomBorder) 
         {
-            currentSize = (TopBorder - BottomBorder) * 0.5f;
+            currentSize = Mathf.Min(currentSize, (TopBorder - BottomBorder) * 0.5f);
         }
         
         return currentSize;

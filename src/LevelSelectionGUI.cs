@@ -60,10 +60,11 @@ public class LevelSelectionGUI : MonoBehaviour {
             MainGUI.Me.ShowFuelGUI();
             return;
         }
-        // Fuel is paid before loading starts.
+        // Fuel is paid before loading starts. The load runs on the audio manager, which stays
+        // active, so closing this popup does not stop it.
         WorldMap.Me.fuelManager.PayFuel(LevelButton.current.cost);
         loadingStarted = true;
-        StartCoroutine(Player());
+        AudioManager.Me.StartCoroutine(Player());
     }
 
     IEnumerator Player()

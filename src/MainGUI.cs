@@ -17,6 +17,7 @@ public class MainGUI : MonoBehaviour
     
     public Text fuelFloatingLabel;
     Sequence textTween;
+    Sequence glowTween;
     List<int> toEnable = new List<int>();
 
     public Image barGlow;
@@ -72,9 +73,11 @@ public class MainGUI : MonoBehaviour
         
         // Reset alpha and scale first so a pulse that starts while another runs begins from the
         // same state.
+        if (glowTween != null)
+            glowTween.Kill();
         barGlow.color = new Color(1, 1, 1, 0);
         barGlow.rectTransform.localScale = Vector3.one;
-        Sequence glowTween = DOTween.Sequence();
+        glowTween = DOTween.Sequence();
         glowTween.Append(barGlow.DOFade(1f, 0.4f));
         // Inserted at 0 with the length so far (0.4s), so the scale-up runs alongside the fade-in
         // only and not the fade-out.
@@ -120,6 +123,8 @@ public class MainGUI : MonoBehaviour
                 tween.AppendInterval(0.1f*enableCounter);
                 tween.Append(newFuel.rectTransform.DOBlendableLocalMoveBy(new Vector3(0,-20,0), 1f));
                 tween.Insert(0, newFuel.DOFade(0f, tween.Duration()));
+                // The faded copy is gone once it has fallen away.
+                tween.OnComplete(() => Destroy(newFuel.gameObject));
             }
         }
         else
@@ -142,8 +147,9 @@ public class MainGUI : MonoBehaviour
                 tween.AppendInterval(0.1f*enableCounter);
                 tween.Append(newFuel.rectTransform.DOBlendableLocalMoveBy(new Vector3(0,20,0), 1f));
                 tween.Insert(0, newFuel.DOFade(1f, tween.Duration()));
-                // The clone takes the slot, so later losses hide and clone the new image. The old
-                // segment object stays in the scene.
+                // The clone takes the slot, so later losses hide and clone the new image; the old
+                // segment object is destroyed.
+                Destroy(fuelSegments[index].gameObject);
                 fuelSegments[index] = newFuel;
 
             }

@@ -162,10 +162,11 @@ public class MechanicsScript : MonoBehaviour {
                     if (temp1 > temp2)
                     {
                         // Only a BERSERKER may still pick a tile whose path crosses an enemy's
-                        // predicted point. Every other class has the tile disabled, but the
-                        // collision data is still recorded.
-                        PossiBool[RealX1].b = _Unit.unitClass == UnitClassEnum.BERSERKER;
-                        PossiBool[RealX1].reason = TileLockEnum.ENEMY_UNIT;
+                        // predicted point; a teammate's locks the tile as a friendly unit. Every
+                        // other case has the tile disabled, but the collision data is still recorded.
+                        bool friendly = _Participants.Players[EarliestCollisions0[i].x] == _Unit.owner;
+                        PossiBool[RealX1].b = !friendly && _Unit.unitClass == UnitClassEnum.BERSERKER;
+                        PossiBool[RealX1].reason = friendly ? TileLockEnum.FRIENDLY_UNIT : TileLockEnum.ENEMY_UNIT;
                         PossiBool[RealX1].CollisionLocation = _Participants.Players[EarliestCollisions0[i].x].Units[EarliestCollisions0[i].y].HeadInt();
                         PossiBool[RealX1].CollidedUnitIndexes = EarliestCollisions0[i];
                         break;
@@ -269,9 +270,10 @@ public class MechanicsScript : MonoBehaviour {
                 temporaryY += PointsDistance.x * i;
                 yForTemporaryX = ((m1 * temporaryY) + c1);
                 // Only x steps where the line passes within 0.0001 of a whole y are tested,
-                // because units sit on integer grid points.
+                // because units sit on integer grid points; y is then taken as that whole value.
                 if (Mathf.Abs(Mathf.Round(yForTemporaryX) - yForTemporaryX) < 0.0001f)
                 {
+                    yForTemporaryX = Mathf.Round(yForTemporaryX);
                     for (int iPlayer = 0; iPlayer < _Participants.Players.Count; iPlayer++)
                     {
                         for (int iUnit = 0; iUnit < _Participants.Players[iPlayer].Units.Length; iUnit++)
@@ -1330,14 +1332,17 @@ public class MechanicsScript : MonoBehaviour {
                 Participants0.Players.RemoveAt(p);
         }
 
+        int spawnTeam = -1;
         for (int p = 0; p < Participants0.Players.Count; p++)
         {
+            // Spawn lists belong to the teams before the empty ones were removed, so spawnTeam
+            // skips those.
+            do spawnTeam++; while (numberOfUnitsInTeams[spawnTeam] == 0);
             for (int u = 0; u < Participants0.Players[p].Units.Length; u++)
             {
                 PosVect position = new PosVect(0, 0, 0, 0);
-                // Spawn lists are picked by the player's index after removal, and the u-th spawn
-                // point is used for the u-th unit.
-                switch (p)
+                // The u-th spawn point of the team's list is used for the u-th unit.
+                switch (spawnTeam)
                 {
                     case 0: position = new PosVect(LevelInfo.currentLevel.player1SpawnPoints[u]); break;
                     case 1: position = new PosVect(LevelInfo.currentLevel.player2SpawnPoints[u]); break;

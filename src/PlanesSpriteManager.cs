@@ -227,7 +227,7 @@ public class PlanesSpriteManager : MonoBehaviour
             {
                 if (UnitsToManage[i, j] != null)
                 {
-                    Destroy(UnitsToManage[i, j]);
+                    Destroy(UnitsToManage[i, j].gameObject);
                 }
             }
         }

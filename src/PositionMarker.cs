@@ -30,6 +30,9 @@ public class PositionMarker : MonoBehaviour
     public List<InputButton> positionMarkers = new List<InputButton>();
     private Vector3 LastCamPos = new Vector3(0f, 0f, 0f);
     private float LastCamSize = 1f;
+    /// <summary>Counts HideMarkers calls, so a ShowMarkers pass knows it was hidden or replaced meanwhile.</summary>
+    private int hideCount;
+    private bool markersHidden = true;
 
 
 
@@ -104,6 +107,7 @@ public class PositionMarker : MonoBehaviour
             positionMarkers[i].spriteRenderer.color = new Color(1f, 1f, 1f, 0.4f);
         }
         HideMarkers();
+        int shownAfterHide = hideCount;
         // AI units get no markers; everything was just cleared and hidden.
         if (!u.owner.IsHuman)
         {
@@ -156,7 +160,7 @@ public class PositionMarker : MonoBehaviour
                         {
                             positionMarkers[i].spriteRenderer.sprite = normalSprite;
                             positionMarkers[i].currentTween = positionMarkers[i].spriteRenderer.DOColor(Color.white, 0.5f).SetLoops(-1, LoopType.Yoyo).SetAutoKill(false);
-                            positionMarkers[i].myCollider.enabled = true;
+                            positionMarkers[i].myCollider.enabled = forCurrentUnit;
                         }
                         break;
                     case TileLockEnum.ENEMY_UNIT:
@@ -228,24 +232,30 @@ public class PositionMarker : MonoBehaviour
                     if (Targeting.EnemyInRangeOfFire(u, pv))
                     {
                         positionMarkers[i].spriteRenderer.sprite = opportunitySprite;
-                        positionMarkers[i].myCollider.enabled = true;
+                        positionMarkers[i].myCollider.enabled = forCurrentUnit;
 
                     }
 
                     else if (Targeting.SomethingWillKillMe(u, pv))
                     {
                         positionMarkers[i].spriteRenderer.sprite = harmsWaySprite;
-                        positionMarkers[i].myCollider.enabled = true;
+                        positionMarkers[i].myCollider.enabled = forCurrentUnit;
 
                     }
                 }
             }
         }
+        markersHidden = false;
         AdjustButtons();
         // Lines run from the unit's position through its head cell to the centre marker; the
         // second pass waits for them.
         yield return StartCoroutine(_LineOwnerscript.ShowLines(new Vector3(u.PosVect.x, u.PosVect.y, 0f), u.HeadV3, new Vector3(_Positions[4].x, _Positions[4].y, 0f)));
         yield return new WaitForSeconds(0.4f);
+        // A later HideMarkers, from a move chosen or markers shown anew, makes this pass stale.
+        if (hideCount != shownAfterHide)
+        {
+            yield break;
+        }
 
         v = new Vector2(u.PosVect.Vx, u.PosVect.Vy);
         for (int i = 0; i < _Positions.Length; i++)
@@ -288,7 +298,7 @@ public class PositionMarker : MonoBehaviour
                         {
                             positionMarkers[i].spriteRenderer.sprite = normalSprite;
                             positionMarkers[i].currentTween = positionMarkers[i].spriteRenderer.DOColor(Color.white, 0.5f).SetLoops(-1, LoopType.Yoyo).SetAutoKill(false);
-                            positionMarkers[i].myCollider.enabled = true;
+                            positionMarkers[i].myCollider.enabled = forCurrentUnit;
                         }
                         break;
                     case TileLockEnum.ENEMY_UNIT:
@@ -365,20 +375,21 @@ public class PositionMarker : MonoBehaviour
                     if (Targeting.EnemyInRangeOfFire(u, pv))
                     {
                         positionMarkers[i].spriteRenderer.sprite = opportunitySprite;
-                        positionMarkers[i].myCollider.enabled = true;
+                        positionMarkers[i].myCollider.enabled = forCurrentUnit;
 
                     }
 
                     else if (Targeting.SomethingWillKillMe(u, pv))
                     {
                         positionMarkers[i].spriteRenderer.sprite = harmsWaySprite;
-                        positionMarkers[i].myCollider.enabled = true;
+                        positionMarkers[i].myCollider.enabled = forCurrentUnit;
 
                     }
                 }
             }
         }
 
+        markersHidden = false;
         AdjustButtons();
     }
     /// <summary>
@@ -412,6 +423,8 @@ public class PositionMarker : MonoBehaviour
         {
             positionMarkers[i].gameObject.SetActive(false);
         }
+        hideCount++;
+        markersHidden = true;
 
         _LineOwnerscript.HideAllLines();
     }
@@ -426,9 +439,10 @@ public class PositionMarker : MonoBehaviour
 
     public void ShowButtonsHideMagnifier()
     {
+        // Markers hidden by HideMarkers stay hidden until ShowMarkers draws them again.
         for (int i = 0; i < positionMarkers.Count; i++)
         {
-            positionMarkers[i].gameObject.SetActive(true);
+            positionMarkers[i].gameObject.SetActive(!markersHidden);
         }
         magnifier.SetActive(false);
     }

@@ -96,8 +96,8 @@ public class SimplePositionMarker : MonoBehaviour {
 			u.display.cones[i].gameObject.SetActive(true);
 		}
 		yield return new WaitForSeconds(0.4f);
-		// Started without being awaited; it waits for the input to be released and then calls
-		// ShowMarkers again, so the markers keep redrawing for as long as the unit is shown.
+		// Started without being awaited; it waits for the input to be released, then fades these
+		// markers and shows the current unit's markers again.
 		StartCoroutine(OnHideComplete());
 		Vector2 v = new Vector2(u.PosVect.Vx, u.PosVect.Vy);
 		#endregion

@@ -47,7 +47,7 @@ public class TargetingConeScript : MonoBehaviour
             transform.localPosition = Vector3.zero;
 
             // The fixed angles orient the sprite; the Z term carries the weapon's direction angle.
-            transform.localRotation = Quaternion.Euler(90, -90, -90 + GunDirectionAngle);
+            transform.localRotation = Quaternion.Euler(90, -90, -90 - GunDirectionAngle);
         }
     }
 

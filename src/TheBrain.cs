@@ -358,8 +358,8 @@ public class TheBrain : MonoBehaviour
                 int RandomIndex = 0;
 
                 // Random.Range with int arguments excludes the upper bound, so RandomIndex is
-                // drawn from 0 to counter - 2.
-                RandomIndex = UnityEngine.Random.Range(0, counter - 1);
+                // drawn from 0 to counter - 1.
+                RandomIndex = UnityEngine.Random.Range(0, counter);
 
                 // Each closed tile before the match shifts RandomIndex by one, mapping the n-th
                 // open tile to its index. E.g. open 0, 2, 3 and RandomIndex 1: tile 1 is closed
@@ -393,16 +393,19 @@ public class TheBrain : MonoBehaviour
                         if (pos.reason == TileLockEnum.CERTAIN_DEATH)
                             pos.b = true;
                     }
+                    // With no way out, the reopened tile nearest the enemy is taken.
+                    if (Positions[FindClosestPosition(Positions)].b)
+                        ResultIndex = FindClosestPosition(Positions);
                 }
 
                 u.nextTurnEscapeTiles.Clear();
 
                 try
                 {
-                    // Recomputes moves from the head with the chosen velocity; open tiles become
-                    // the unit's next-turn escape tiles. A ResultIndex of -1 makes the indexing
-                    // throw; the catch logs it and -1 is returned with no escape tiles.
-                    Positions = MechanicsScript.Inst.GetPossibleMoves2(u, u.HeadInt(),
+                    // Recomputes moves from the chosen tile with the chosen velocity; open tiles
+                    // become the unit's next-turn escape tiles. A ResultIndex of -1 makes the
+                    // indexing throw; the catch logs it and -1 is returned with no escape tiles.
+                    Positions = MechanicsScript.Inst.GetPossibleMoves2(u, new Int2(Positions[ResultIndex].x, Positions[ResultIndex].y),
                         new Int2(Positions[ResultIndex].x - u.HeadInt().x, Positions[ResultIndex].y - u.HeadInt().y), false);
 
                     for (int i = 0; i < Positions.Length; i++) //find in the rest of free tiles(that are available for movement) tiles available for escape

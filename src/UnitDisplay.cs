@@ -60,16 +60,16 @@ public class UnitDisplay : MonoBehaviour {
 		var distanceX = destination.x - oldpos.x;
 		var distanceY = destination.y - oldpos.y;
 
-		// The signed distance is used here, so any negative distance also gets 0.5. For example, a
-		// 3-tile move gives an offset of 1.0, a 1-tile move gives 0.25, and 1.5 tiles gives 0.5.
-		if (distanceX > 2) {
+		// The distance is taken without its sign, so left and down match right and up. For example,
+		// a 3-tile move gives an offset of 1.0, a 1-tile move gives 0.25, and 1.5 tiles gives 0.5.
+		if (Mathf.Abs(distanceX) > 2) {
 			dampenerX = 2.0f;
-			} else if (distanceX < 1.3f) {
+			} else if (Mathf.Abs(distanceX) < 1.3f) {
 			dampenerX = 0.5f;
 				}
-		if (distanceY > 2) {
+		if (Mathf.Abs(distanceY) > 2) {
 			dampenerY = 2.0f;
-			} else if (distanceY < 1.3f) {
+			} else if (Mathf.Abs(distanceY) < 1.3f) {
 			dampenerY = 0.5f;
 				}
 
@@ -114,6 +114,10 @@ public class UnitDisplay : MonoBehaviour {
 			newPath.SetControlPoint(3, new Vector3 (destination.x, destination.y));
 		}
 
+		// The replaced path is no longer walked, so its component goes.
+		if (myPath != null) {
+			Destroy (myPath);
+		}
 		myPath = newPath;
 		walker.spline = myPath;
 		walker.progress = 0;

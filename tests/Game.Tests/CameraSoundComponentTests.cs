@@ -45,6 +45,7 @@ public class CameraSoundComponentTests : GameTest
         Program.Command("pinch -150");
         Assert.Equal(7, Size);
         Near(new Vector3(7 * 1280f / 720 - 20, 15 - 7, -15), Cam.position);
+        Assert.Equal(27 * 0.5f * 720 / 1280, LevelBorders.RespectBordersSize(12), 3); // too wide and too tall: the width's size, the smaller
     }
 
     // Job 14: pan and pinch on the world map (TouchCamera), kept in the map

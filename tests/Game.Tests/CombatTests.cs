@@ -52,6 +52,10 @@ public class CombatTests : GameTest
             Assert.True(u.display.spriteRenderer.enabled);
         }
         Assert.Same(players[0].Units[0], MechanicsScript.currentUnit);
+        var cone = ms.targetingCones[0]; // attached to the first unit's right gun
+        Quaternion attached = cone.transform.localRotation;
+        cone.UpdateCone();
+        Assert.True(Vector3.Distance(attached * Vector3.up, cone.transform.localRotation * Vector3.up) < 0.001f);
         Assert.Equal(9, ms._PositionMarker.positionMarkers.Count);
         Assert.Equal(7, ms.myCamera.orthographicSize);
         Assert.Same(ms.myCamera, Camera.main);
@@ -70,6 +74,18 @@ public class CombatTests : GameTest
         Assert.True(ms._PositionMarker.magnifier.activeInHierarchy);
         Assert.Equal(V(-4, -2), At(ms._PositionMarker.magnifier.transform));
         Assert.Equal(1, PlayerPrefs.GetInt("Tutorial"));
+        var avatars = players.SelectMany(p => p.Units).Select(u => u.display.gameObject).ToList();
+        ms._PlanesSpriteManager.RemoveAll();
+        Engine.Frame();
+        Assert.All(avatars, g => Assert.True(g == null));
+    }
+
+    [Fact] // 5: a level whose middle team has no spawn points: the team after it still takes its own
+    public void AnEmptyTeamLeavesTheNextItsSpawns()
+    {
+        Spec(UnitClassEnum.LIGHT, null, new[] { new[] { -8, -2, 2, 0 } }, new int[0][], new[] { new[] { 8, 2, -2, 0 } });
+        var ms = EnterCombat();
+        Assert.Equal(new[] { V(-6, -2), V(6, 2) }, ms.Participants0.Players.Select(p => p.Units.Single().Head()));
     }
 
     [Theory] // 6: markers show why each tile is open or blocked; blocked choices are ignored, an open one is taken
@@ -100,6 +116,24 @@ public class CombatTests : GameTest
         Choose(kind, open);
         Until(() => u.Head() == new Vector2(markers[open].transform.position.x, markers[open].transform.position.y), 1);
         Assert.NotEqual(2, ms.GameState0.ReadFIGHTSCENESTATE());
+    }
+
+    [Fact] // 6: markers drawn for another of the human's units take no taps; hidden markers stay hidden through a camera move and a late second pass
+    public void MarkersAnswerOnlyTheCurrentUnitAndStayHidden()
+    {
+        Spec(UnitClassEnum.HEAVY, "-1 0 1 0; 2 -3 0 2", "4 0 -2 0; -2 3 0 -2", "2 1 1 1");
+        var ms = Fight();
+        ZoomIn();
+        var markers = ms._PositionMarker.positionMarkers;
+        ms._PositionMarker.ShowMarkers(ms.Participants0.Players[0].Units[1]);
+        Run(1);
+        Assert.Contains(markers, m => Sprite(m) == "normal");
+        Assert.All(markers, m => Assert.False(m.myCollider.enabled));
+        ms.UpdateMarkers();
+        ms._PositionMarker.HideMarkers();
+        Camera.main.transform.position += new Vector3(0.5f, 0, 0);
+        Run(1.5f);
+        Assert.All(markers, m => Assert.False(m.gameObject.activeSelf));
     }
 
     static void Choose(string kind, int i)

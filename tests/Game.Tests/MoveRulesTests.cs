@@ -35,6 +35,10 @@ public class MoveRulesTests : GameTest
         Same(I(0, 1), a[8].CollidedUnitIndexes);
         u.unitClass = UnitClassEnum.BERSERKER;
         Assert.Equal("+ENEMY_UNIT", Reasons(ms.ShowAvailablePositions(u, ms.Participants0)).Split(' ')[5]);
+        Unit friend = ms.Participants0.Players[0].Units[1];
+        friend.PosVect = new PosVect(1, -2, 0, 2); // its head (1,0) on the way to the enemy's tile, its avatar left behind
+        Assert.Equal("-FRIENDLY_UNIT", Reasons(ms.ShowAvailablePositions(u, ms.Participants0)).Split(' ')[5]);
+        friend.PosVect = new PosVect(2, -3, 0, 2);
         u.unitClass = UnitClassEnum.HEAVY;
         var wall = new GameObject("TWall") { layer = 9 };
         wall.transform.position = new Vector3(1, 0, 0);
@@ -84,6 +88,55 @@ public class MoveRulesTests : GameTest
         Assert.Equal("none", Target(3, -1, 2, 0));   // 27 degrees off
         Assert.Equal("none", Target(9, 0, -2, 0));   // terrain between
         Assert.Equal("none", Target(5, -4, 0, 2));   // the friendly at (5,-2) between
+    }
+
+    [Fact] // Targeting: a friendly blocks only the enemies within the dispersion angle of it, on either side, each enemy checked; u never blocks itself; a berserker weighs its real attackers, their lines of fire and their guns; a sloped line finds the unit on it
+    public void TargetingWeighsEveryEnemyAgainstEveryFriendly()
+    {
+        // A and G far off, the friendly F at head (4,2), the enemies at heads (4,-2) and (4,-3); terrain at (0,6).
+        var ms = Fight(UnitClassEnum.LIGHT, "-10 -10 0 2; 4 0 0 2; -14 -10 0 2", "6 -2 -2 0; 6 -3 -2 0", "0 6 1 1");
+        Unit[] h = ms.Participants0.Players[0].Units, e = ms.Participants0.Players[1].Units;
+        Unit a = h[0], f = h[1];
+        string Target(Weapon w, int vx, int vy) // from head (0,0)
+        {
+            Int2 t = Targeting.SelectWeaponTarget1(w, new PosVect(-vx, -vy, vx, vy), 0, a, out bool pointless);
+            return t.x == -1 ? "none" : "hit";
+        }
+        Assert.Equal("hit", Target(new Weapon(true, 4.6f, 1, 45, 5, 0), 4, -1));  // the friendly 28 degrees further off than the enemy
+        Assert.Equal("none", Target(new Weapon(true, 6, 1, 45, 12, 0), 2, 0));   // both enemies within 12 degrees of the friendly
+        // From here on the units are only placed on the grid (PosVect); these checks look at terrain alone.
+        void Put(Unit u, int hx, int hy, int vx, int vy) => u.PosVect = new PosVect(hx - vx, hy - vy, vx, vy);
+        var from = new PosVect(-2, 0, 2, 0); // head (0,0), flying +x
+        a.Weapons[0] = new Weapon(true, 4.6f, 1, 60, 3, 0);
+        Put(a, 0, 0, 2, 0);
+        Put(f, 4, 2, 2, 0); Put(e[0], 4, 0, -2, 0);
+        Assert.True(Targeting.EnemyInRangeOfFire(a, from));   // the friendly 26.6 degrees off, the enemy straight ahead
+        Int2 t = Targeting.SelectWeaponTarget(new Int2(0, 0), 0);
+        Assert.Equal((1, 0), (t.x, t.y));
+        Put(f, 4, 0, 2, 0); Put(h[2], 3, 3, 2, 0); Put(e[0], 3, 0, -2, 0); Put(e[1], 2, 0, -2, 0);
+        t = Targeting.SelectWeaponTarget(new Int2(0, 0), 0);
+        Assert.Equal((-1, -1), (t.x, t.y));                   // both enemies straight ahead, like the friendly
+        Put(f, 4, 0, 2, 0); Put(h[2], 4, 1, 2, 0); Put(e[0], 3, -3, -2, 0); Put(e[1], 3, 0, -2, 0);
+        Assert.True(Targeting.EnemyInRangeOfFire(a, from));   // the second enemy, behind the friendly, goes; the first stays
+        Put(f, -9, -9, 2, 0); Put(h[2], -9, -9, 2, 0); Put(e[1], 4, 1, -2, 0); Put(e[0], 4, 0, -2, 0);
+        e[0].unitClass = e[1].unitClass = UnitClassEnum.BERSERKER;
+        Assert.False(Targeting.EnemyInRangeOfFire(a, from));  // two head-on berserkers: neither is worth a shot
+        f.Weapons[0] = new Weapon(true, 4.6f, 1, 45, 3, 0);
+        Put(f, 4, 2, 0, 2); Put(e[0], 4, -2, -2, 0); Put(e[1], 9, 9, 2, 0);
+        Assert.True(Targeting.EnemyInRangeOfFire(f, from));   // f itself, 26.6 degrees off like the enemy, is not in the way
+        // Threats to a berserker F flying +x at head (0,0): a head-on enemy only ricochets.
+        f.unitClass = UnitClassEnum.BERSERKER;
+        Put(f, 0, 0, 2, 0); Put(a, -9, 9, 0, 2); Put(e[0], 4, 0, -2, 0); Put(e[1], 9, 9, 2, 0);
+        Assert.False(Targeting.SomethingWillKillMe(f, from));
+        Put(e[1], 4, 1, -2, 0);
+        Assert.False(Targeting.SomethingWillKillMe(f, from));
+        Put(e[0], 0, 8, 0, -2); Put(e[1], 9, 9, 2, 0);
+        Assert.False(Targeting.SomethingWillKillMe(f, new PosVect(0, 2, 0, 2))); // terrain at (0,6) between
+        e[0].Weapons[0] = new Weapon(true, 3.243f, 2, 26.6f, 3, 90);
+        Put(e[0], 4, 0, 0, 2);
+        Assert.False(Targeting.SomethingWillKillMe(f, new PosVect(-1, 0, 2, 0))); // its left gun fires straight at F's nose
+        Put(e[1], 5, 1, 2, 0);
+        Assert.True(ms.IsItPossibleToShoot(new PosVect(-1, -1, 3, 1), 4, ms.Participants0, 0)); // its head (5,1) on the line, a third of a cell up each step
     }
 
     [Theory] // ram outcome by classes and angle; a tile past the enemy rams that enemy

@@ -162,6 +162,24 @@ public class TurnAndAiTests : GameTest
         int chosen = ms.ScriptHolder.GetComponent<TheBrain>().BrainSelectsPosition();
         ms.ActivePlayerNumber = 0;
         Assert.Equal(expected, chosen);
+        if (c == UnitClassEnum.BERSERKER) return;
+        // Next turn's escape tiles lie around the chosen tile plus the new velocity, 2 * tile from head (0,0).
+        Int2 next = new Int2(2 * (2 + Halp.PositionIndexToDXDY(chosen).x), 2 * Halp.PositionIndexToDXDY(chosen).y);
+        Assert.NotEmpty(Unit(1, 0).nextTurnEscapeTiles);
+        Assert.All(Unit(1, 0).nextTurnEscapeTiles, t => Assert.True(Mathf.Abs(t.x - next.x) <= 1 && Mathf.Abs(t.y - next.y) <= 1));
+    }
+
+    [Fact] // TheBrain: with every tile certain death (two heavies' guns cover them) and no shot, it still takes the tile nearest the enemy
+    public void BrainTakesCertainDeathOverNoMove()
+    {
+        Spec(UnitClassEnum.HEAVY, null, U(new[] { 5, -2, 0, 2 }, new[] { -1, 2, 2, 0 }), U(new[] { -2, 0, 2, 0 }, new[] { -12, -12, 0, -2 }));
+        var ms = EnterCombat();
+        UntilHumanInput();
+        ms.ActivePlayerNumber = 1;
+        foreach (Weapon w in Unit(1, 0).Weapons) w.Range = -1; // nothing in reach
+        int chosen = ms.ScriptHolder.GetComponent<TheBrain>().BrainSelectsPosition();
+        ms.ActivePlayerNumber = 0;
+        Assert.Equal(0, chosen);
     }
 
     // GameState: state 13 ignores every step but AdHocLockFinished; MovementIsDone's three outcomes; end states

@@ -130,7 +130,7 @@ public class WorldMapTests : MapFuelTest
         Assert.False(pop.gameObject.activeSelf);
     }
 
-    // Job 3: Play pays once (a second tap while loading does nothing), the bar animates, combat music fades in, the level loads beside the map, the map switches off
+    // Job 3: Play pays once (a second tap while loading does nothing, nor does closing the popup), the bar animates, combat music fades in, the level loads beside the map, the map switches off
     [Fact]
     public void PlayPaysOnceAndLoadsTheLevel()
     {
@@ -140,6 +140,7 @@ public class WorldMapTests : MapFuelTest
         TapLevel(0);
         Press("Play");
         Press("Play");
+        Press("Close"); // during the 0.4 s before the load: the level loads all the same
         Assert.Equal((7, 7), (Fuel.currentFuel, Segments));
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<Image>().Count(i => i.sprite.name == "redFuelSegment"));
         Until(() => MechanicsScript.Inst != null && MechanicsScript.Inst.updateEnabled);
