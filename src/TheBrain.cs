@@ -394,8 +394,9 @@ public class TheBrain : MonoBehaviour
                             pos.b = true;
                     }
                     // With no way out, the reopened tile nearest the enemy is taken.
-                    if (Positions[FindClosestPosition(Positions)].b)
-                        ResultIndex = FindClosestPosition(Positions);
+                    int closest = FindClosestPosition(Positions);
+                    if (Positions[closest].b)
+                        ResultIndex = closest;
                 }
 
                 u.nextTurnEscapeTiles.Clear();

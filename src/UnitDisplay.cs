@@ -57,19 +57,19 @@ public class UnitDisplay : MonoBehaviour {
 			offsetY = baseOffsetVector.y;
                 }
 
-		var distanceX = destination.x - oldpos.x;
-		var distanceY = destination.y - oldpos.y;
+		var distanceX = Mathf.Abs(destination.x - oldpos.x);
+		var distanceY = Mathf.Abs(destination.y - oldpos.y);
 
 		// The distance is taken without its sign, so left and down match right and up. For example,
 		// a 3-tile move gives an offset of 1.0, a 1-tile move gives 0.25, and 1.5 tiles gives 0.5.
-		if (Mathf.Abs(distanceX) > 2) {
+		if (distanceX > 2) {
 			dampenerX = 2.0f;
-			} else if (Mathf.Abs(distanceX) < 1.3f) {
+			} else if (distanceX < 1.3f) {
 			dampenerX = 0.5f;
 				}
-		if (Mathf.Abs(distanceY) > 2) {
+		if (distanceY > 2) {
 			dampenerY = 2.0f;
-			} else if (Mathf.Abs(distanceY) < 1.3f) {
+			} else if (distanceY < 1.3f) {
 			dampenerY = 0.5f;
 				}
 
